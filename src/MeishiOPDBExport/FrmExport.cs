@@ -887,7 +887,7 @@ namespace MeishiOPDBExport
                     sb.Clear();
                 }
             }
-            catch (Exception err)
+            catch (Exception err) when (!(err is OperationCanceledException))
             {
                 sb.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                 sb.Append(" ");
