@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
@@ -8,17 +7,6 @@ namespace MeishiOPDBExport
     {
         public static string Run(string[] pParam)
         {
-            if (pParam != null)
-            {
-                for (int i = 0; i < pParam.Length; i++)
-                {
-                    if (pParam[i] != null)
-                    {
-                        pParam[i] = common.SQL_Field(pParam[i], false);
-                    }
-                }
-            }
-
             StringBuilder sb = new StringBuilder();
             sb.Append("SELECT ").Append("\r\n");
             sb.Append("\tU.[KIGYOU_ID], ").Append("\r\n");
