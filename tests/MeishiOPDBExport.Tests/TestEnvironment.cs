@@ -45,6 +45,7 @@ namespace MeishiOPDBExport.Tests
                 string root = Path.GetFullPath(Path.Combine(dir, "..", "..", "..", "..", ".."));
                 string config = new DirectoryInfo(dir).Parent.Name;
                 string dll = Path.Combine(root, "stubs", "SqlServerStub", "bin", config, "net10.0", "SqlServerStub.dll");
+                if (!File.Exists(dll)) throw new FileNotFoundException("SQL Server の代替がビルドされていません", dll);
                 // テストのプロセスが終わって標準入力が閉じたら、bash がスタブを止める
                 stub = Process.Start(new ProcessStartInfo("bash", "-c 'dotnet \"" + dll + "\" --port 0 --instance MeishiTest & read _; kill $!'")
                 {
