@@ -214,6 +214,7 @@ namespace MeishiOPDBExport
                             {
                                 userNode = new TreeNode(ou.getUserWithCardCount() ?? "");
                             }
+                            userNode.Tag = ou;
                             sosikiNode.Nodes.Add(userNode);                           
                         }
                         kigyouNode.Nodes.Add(sosikiNode);
@@ -257,13 +258,8 @@ namespace MeishiOPDBExport
             List<User> retUserList = new List<User>();
             if ((node.Nodes.Count == 0) && (node.Checked))
             {
-                User tmpUser = new User();
-                tmpUser.kigyou_id = node.Parent.Parent.Text.Split('-')[0].Trim();
-                tmpUser.kigyou_name = node.Parent.Parent.Text.Split('-')[1].Trim();
-                tmpUser.sosiki_id = node.Parent.Text.Split('-')[0].Trim();
-                tmpUser.sosiki_name = node.Parent.Text.Split('-')[1].Trim();
-                tmpUser.user_id = node.Text.Split('-')[0].Trim();
-                tmpUser.user_name = node.Text.Split('-')[1].Trim();
+                // ノードの表示文字列（ID - 名前）は ID や名前のハイフンで分けられないため、一覧更新で付けた User を使う
+                User tmpUser = (User)node.Tag;
                 retUserList.Add(tmpUser);
             }
             else
@@ -808,7 +804,7 @@ namespace MeishiOPDBExport
                                 string writeLine = "";
                                 for (int i = 0; i < reader.FieldCount; i++)
                                 {
-                                    writeLine += CSV_QUOTATION + reader[i].ToString() + CSV_QUOTATION;
+                                    writeLine += CSV_QUOTATION + (string.IsNullOrEmpty(CSV_QUOTATION) ? reader[i].ToString() : reader[i].ToString().Replace(CSV_QUOTATION, CSV_QUOTATION + CSV_QUOTATION)) + CSV_QUOTATION;
                                     if (i < (reader.FieldCount - 1)) writeLine += CSV_DELIMITER;
                                 }
                                 writer.WriteLine(writeLine);

@@ -50,7 +50,7 @@ namespace MeishiOPDBExport.Tests
         [Fact]
         public void WritesEachUsersCsvAndImagesAndRefusesPathsOutsideTheFolder()
         {
-            Export(new[] { "admin", "u1" }, 1, 1, 1, clsMessage.N20900);
+            Export(new[] { "sys-admin", "u1" }, 1, 1, 1, clsMessage.N20900);
 
             var sjis = Encoding.GetEncoding(932);
             byte[] csv = File.ReadAllBytes(UserFolder("5 - 東京商事/2 - 営業/u1 - 田中/u1 - 田中.csv"));
@@ -66,9 +66,9 @@ namespace MeishiOPDBExport.Tests
             Assert.Equal(sjis.GetBytes(string.Join("\t", header) + Environment.NewLine + Row("1", "5", "伊藤", "u1") + Row("2", "5", "山田", "u1")), csv);
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x01 }, File.ReadAllBytes(UserFolder("5 - 東京商事/2 - 営業/u1 - 田中/a.png")));
 
-            // 企業ID 0 のユーザーは KIGYOU_ID 0 の名刺だけ。画像のファイル名がユーザーのフォルダの外を指すものは書かずにログに残す
-            string admin = UserFolder("0 - 企業ID無し/1 - 管理/admin - 管理者");
-            string[] adminLines = File.ReadAllLines(Path.Combine(admin, "admin - 管理者.csv"), sjis);
+            // 企業ID 0 のユーザー（ID にハイフンを含む）は KIGYOU_ID 0 の名刺だけ。画像のファイル名がユーザーのフォルダの外を指すものは書かずにログに残す
+            string admin = UserFolder("0 - 企業ID無し/1 - 管理/sys-admin - 管理者");
+            string[] adminLines = File.ReadAllLines(Path.Combine(admin, "sys-admin - 管理者.csv"), sjis);
             Assert.Equal(2, adminLines.Length);
             Assert.StartsWith("3\t0\t高橋\t", adminLines[1]);
             Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0x00 }, File.ReadAllBytes(Path.Combine(admin, "b.jpg")));
@@ -91,7 +91,7 @@ namespace MeishiOPDBExport.Tests
             Assert.StartsWith("\"名刺ID\",\"KIGYOU_ID\",\"氏名\",\"FURIGANA_U\",", lines[0]);
             Assert.EndsWith(",\"REGTIME_T\",\"EXTRA_NOTE\"", lines[0]);
             Assert.StartsWith("\"1\",\"5\",\"伊藤\",\"\",", lines[1]);
-            Assert.EndsWith(",\"y\"", lines[1]);
+            Assert.EndsWith(",\"y \"\"1\"\",2\"", lines[1]);
         }
 
         [Fact]
@@ -119,7 +119,7 @@ namespace MeishiOPDBExport.Tests
         [Fact]
         public void CancelStopsTheRun()
         {
-            var run = Export(new[] { "admin", "u1" }, 0, 0, 0, clsMessage.N20901);
+            var run = Export(new[] { "sys-admin", "u1" }, 0, 0, 0, clsMessage.N20901);
             Assert.DoesNotContain(clsMessage.N20900, run.Messages);
         }
     }

@@ -21,7 +21,7 @@ namespace MeishiOPDBExport.Tests
                 r.LoadUsers();
                 Assert.Equal(new[]
                 {
-                    "[x] 0 - 企業ID無し", "  [x] 1 - 管理", "    [x] admin - 管理者",
+                    "[x] 0 - 企業ID無し", "  [x] 1 - 管理", "    [x] sys-admin - 管理者",
                     "[x] 5 - 東京商事", "  [x] 2 - 営業", "    [x] u1 - 田中", "    [x] u2 - 鈴木", "  [x] 3 - 総務", "    [x] u3 - 佐藤",
                 }, r.Tree());
                 return Task.CompletedTask;
@@ -35,7 +35,7 @@ namespace MeishiOPDBExport.Tests
             FormRun.Run(r =>
             {
                 r.LoadUsers();
-                Assert.Equal(new[] { "    [x] admin - 管理者 (2)", "    [x] u1 - 田中 (2)", "    [x] u2 - 鈴木 (0)", "    [x] u3 - 佐藤 (0)" },
+                Assert.Equal(new[] { "    [x] sys-admin - 管理者 (2)", "    [x] u1 - 田中 (2)", "    [x] u2 - 鈴木 (0)", "    [x] u3 - 佐藤 (0)" },
                     r.Tree().FindAll(line => line.StartsWith("    ")));
                 return Task.CompletedTask;
             });

@@ -5,6 +5,6 @@ CREATE TABLE CARDINFO ([MEISHI_ID] INTEGER, [KIGYOU_ID] INTEGER, [NAME_U] TEXT, 
 CREATE TABLE IMAGE_TBL ([USER_ID] TEXT, [FILENAME] TEXT, [PIMAGE] BLOB, [MIMAGE] BLOB);
 INSERT INTO KIGYOU_TBL VALUES (0, '企業ID無し'), (5, '東京商事');
 INSERT INTO SOSIKI_TBL VALUES (1, '管理'), (2, '営業'), (3, '総務');
-INSERT INTO USER_TBL VALUES ('admin', '管理者', 1, 0), ('u1', '田中', 2, 5), ('u2', '鈴木', 2, 5), ('u3', '佐藤', 3, 5);
-INSERT INTO CARDINFO VALUES (2, 5, '山田', 'u1', 'x'), (1, 5, '伊藤', 'u1', 'y'), (3, 0, '高橋', 'admin', 'z'), (4, 5, '他社', 'admin', 'w');
-INSERT INTO IMAGE_TBL VALUES ('u1', 'a.png', X'89504E470D0A1A0A0001', NULL), ('admin', '../evil.png', X'01', NULL), ('admin', 'b.jpg', X'FFD8FF00', NULL);
+INSERT INTO USER_TBL VALUES ('sys-admin', '管理者', 1, 0), ('u1', '田中', 2, 5), ('u2', '鈴木', 2, 5), ('u3', '佐藤', 3, 5);
+INSERT INTO CARDINFO VALUES (2, 5, '山田', 'u1', 'x'), (1, 5, '伊藤', 'u1', 'y "1",2'), (3, 0, '高橋', 'sys-admin', 'z'), (4, 5, '他社', 'sys-admin', 'w');
+INSERT INTO IMAGE_TBL VALUES ('u1', 'a.png', X'89504E470D0A1A0A0001', NULL), ('sys-admin', '../evil.png', X'01', NULL), ('sys-admin', 'b.jpg', X'FFD8FF00', NULL);
