@@ -163,8 +163,6 @@ namespace MeishiOPDBExport
                                 SqlCommand command = new SqlCommand(sql, conn);
                                 SqlDataReader reader = command.ExecuteReader();
 
-                                var registeredUsers = new Dictionary<string, TreeNode>();
-
                                 while (reader.Read())
                                 {
                                     User u = new User(reader["KIGYOU_ID"].ToString(), reader["KIGYOU_NAME"].ToString(), reader["SOSIKI_ID"].ToString(), reader["SOSIKI_NAME"].ToString(), reader["USER_ID"].ToString(), reader["USER_NAME"].ToString());
@@ -176,8 +174,6 @@ namespace MeishiOPDBExport
                                 string sql = clsSelect004.Run(new[] { "" }).Replace("\r", "").Replace("\n", "");
                                 SqlCommand command = new SqlCommand(sql, conn);
                                 SqlDataReader reader = command.ExecuteReader();
-
-                                var registeredUsers = new Dictionary<string, TreeNode>();
 
                                 while (reader.Read())
                                 {
@@ -259,8 +255,7 @@ namespace MeishiOPDBExport
             if ((node.Nodes.Count == 0) && (node.Checked))
             {
                 // ノードの表示文字列（ID - 名前）は ID や名前のハイフンで分けられないため、一覧更新で付けた User を使う
-                User tmpUser = (User)node.Tag;
-                retUserList.Add(tmpUser);
+                retUserList.Add((User)node.Tag);
             }
             else
             {
@@ -290,7 +285,7 @@ namespace MeishiOPDBExport
         private bool IsDoubleToggle(TreeNode node)
         {
             DateTime now = DateTime.Now;
-            bool sameNode = (object)node == (object)_lastToggleNode;
+            bool sameNode = node == _lastToggleNode;
             bool isDouble = ((now - _lastToggleTime).TotalMilliseconds <= SystemInformation.DoubleClickTime);
 
             // 更新：常に現在時刻と対象ノードを記録
@@ -323,7 +318,7 @@ namespace MeishiOPDBExport
                 try
                 {
                     // 戻す（ノードが pending と同じなら以前値へ、それ以外は反転）
-                    if ((object)_pendingNode == (object)e.Node)
+                    if (_pendingNode == e.Node)
                     {
                         e.Node.Checked = _pendingPrevChecked;
                     }
@@ -600,7 +595,6 @@ namespace MeishiOPDBExport
                 default:
                     break;
             }
-            Encoding UTF8_with_bom = new UTF8Encoding(true);
             switch (cmbTextEncoding.SelectedIndex)
             {
                 case 0:
@@ -626,8 +620,7 @@ namespace MeishiOPDBExport
                 frm.Show();
                 frm.Refresh();
 
-                List<User> userList = new List<User>();
-                userList = GetCheckedUserList(treeUser);
+                List<User> userList = GetCheckedUserList(treeUser);
                 if (userList.Count <= 0)
                 {
                     MessageBox.Show(clsMessage.E00003, clsMessage.E00000);
