@@ -39,9 +39,9 @@ namespace FENTEREX.Common
 		//*Update Date	：2019/09/25
 		public static string GetIniString(string pFileName, string pSection, string pEntry, string pDefault)
 		{
-			StringBuilder sDefault = new StringBuilder(BUFF_LEN);
-			GetPrivateProfileString(pSection, pEntry, pDefault, sDefault, System.Convert.ToUInt32(sDefault.Capacity), pFileName);
-			return sDefault.ToString();
+			StringBuilder sReturnedString = new StringBuilder(BUFF_LEN);
+			GetPrivateProfileString(pSection, pEntry, pDefault, sReturnedString, System.Convert.ToUInt32(sReturnedString.Capacity), pFileName);
+			return sReturnedString.ToString();
 		}
 
 		//*Function GetIniString(def なし)
@@ -50,10 +50,9 @@ namespace FENTEREX.Common
 		//*Update Date	：2019/09/25
 		public static string GetIniString(string pFileName, string pSection, string pEntry)
 		{
-			string sDefault = null;
-			StringBuilder sDefault2 = new StringBuilder(BUFF_LEN);
-			GetPrivateProfileString(pSection, pEntry, sDefault, sDefault2, System.Convert.ToUInt32(sDefault2.Capacity), pFileName);
-			return sDefault2.ToString();
+			StringBuilder sReturnedString = new StringBuilder(BUFF_LEN);
+			GetPrivateProfileString(pSection, pEntry, null, sReturnedString, System.Convert.ToUInt32(sReturnedString.Capacity), pFileName);
+			return sReturnedString.ToString();
 		}
 
 		//*Function GetIniEntries
