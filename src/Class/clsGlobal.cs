@@ -70,12 +70,12 @@ namespace MeishiOPDBExport
 		public static String Base_SessionString = FENTEREX.Common.comIniCtrl.GetIniString(SystemIniFile, "DataBase", "string");
 		#endregion
 
-		public static string SQL_Field(String pField_date, Boolean pNull_Flg)
+		public static string SQL_Field(String pField_data, Boolean pNull_Flg)
 		{
 			try
 			{
 				//エスケープ
-				String W_Field_data = pField_date.Replace("'", "''");
+				String W_Field_data = pField_data.Replace("'", "''");
 				if (pNull_Flg == true)
 				{
 					if (W_Field_data == "")

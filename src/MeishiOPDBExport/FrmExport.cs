@@ -45,13 +45,13 @@ namespace MeishiOPDBExport
             this.StartPosition = FormStartPosition.CenterScreen;
         }
 
-        public FrmExport(string s)
+        public FrmExport(string pDBServer)
         {
             InitializeComponent();
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterScreen;
-            txtDBServer.Text = s;
+            txtDBServer.Text = pDBServer;
         }
 
         private void FrmExport_Load(object sender, EventArgs e)
@@ -199,18 +199,18 @@ namespace MeishiOPDBExport
                     foreach (var sosiki in kigyou.GroupBy(u => u.sosiki_id).OrderBy(g => g.Key))
                     {
                         var sosikiNode = new TreeNode(sosiki.First().getSosiki() ?? "");
-                        foreach (var ou in sosiki)
+                        foreach (var user in sosiki)
                         {
                             TreeNode userNode;
                             if (SHOW_USER_CARD_COUNT != "1")
                             {
-                                userNode = new TreeNode(ou.getUser() ?? "");
+                                userNode = new TreeNode(user.getUser() ?? "");
                             }
                             else
                             {
-                                userNode = new TreeNode(ou.getUserWithCardCount() ?? "");
+                                userNode = new TreeNode(user.getUserWithCardCount() ?? "");
                             }
-                            userNode.Tag = ou;
+                            userNode.Tag = user;
                             sosikiNode.Nodes.Add(userNode);                           
                         }
                         kigyouNode.Nodes.Add(sosikiNode);
