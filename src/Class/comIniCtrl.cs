@@ -15,7 +15,7 @@ namespace FENTEREX.Common
 		//*Update Date	：2003/11/03 OK
 		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileString")]
 		static extern uint GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault,
-												   StringBuilder StringBuilder, uint nSize, string lpFileName);
+												   StringBuilder lpReturnedString, uint nSize, string lpFileName);
 
 		[DllImport("kernel32.DLL", EntryPoint = "GetPrivateProfileStringA")]
 		static extern uint GetPrivateProfileStringByByteArray(string lpAppName, string lpKeyName, string lpDefault,
